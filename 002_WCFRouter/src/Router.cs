@@ -106,12 +106,15 @@ namespace WCF_Router
                     else routeCount++;
                 }
 
-                // Clear context and open connection with end point
+                // Clear context and the inbound HTTP headers, address the message to the chosen
+                // end point and open connection with it
                 message.Properties.Remove("ContextMessageProperty");
+                message.Properties.Remove(HttpRequestMessageProperty.Name);
+                message.Headers.To = requestChannel.RemoteAddress.Uri;
                 // A fresh channel is opened and closed for every request.
                 requestChannel.Open();
 
-                Message output = requestChannel.Request(message);
+                Message output = requestChannel.Request(message).CreateBufferedCopy(int.MaxValue).CreateMessage();
                 requestChannel.Close();
 
                 return output;
