@@ -128,19 +128,19 @@ namespace WCF_Tests
         }
 
         [Fact]
-        public void RouterReturnsNullAndPrintsTheErrorWhenNoServiceAnswers()
+        public void RouterFaultsAndPrintsTheErrorWhenNoServiceAnswers()
         {
             var router = new WCF_Router.Router();
             router.AddAvailableEndPoints(new[] { "http://localhost:1/service1", "http://localhost:1/service2" }
                 .Select(uri => new EndpointAddress(uri)).ToList());
-            Message reply = null;
+            FaultException fault = null;
 
-            string output = RouterProgram.Capture(() => reply = router.RouteMessage(
-                Message.CreateMessage(MessageVersion.Soap11, "http://tempuri.org/IMessageService/Calculate")));
+            string output = RouterProgram.Capture(() => fault = Assert.Throws<FaultException>(() => router.RouteMessage(
+                Message.CreateMessage(MessageVersion.Soap11, "http://tempuri.org/IMessageService/Calculate"))));
 
-            // The action, the chosen address, then the error.
+            // The action, the chosen address, then the error, which the fault carries.
             string[] lines = output.Split(new[] { '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries);
-            Assert.Null(reply);
+            Assert.Equal(lines[2], fault.Message);
             Assert.Equal("Routed to: http://localhost:1/service2", lines[1]);
             Assert.Equal(3, lines.Length);
         }

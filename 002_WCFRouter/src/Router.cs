@@ -60,8 +60,8 @@ namespace WCF_Router
         }
 
         /// <summary>
-        /// Forwards the raw message to a back service and returns its reply, or null if any step
-        /// throws.
+        /// Forwards the raw message to a back service and returns its reply; if any step throws,
+        /// the channel is aborted and the error goes back to the caller as a fault.
         /// </summary>
         public Message RouteMessage(Message message)
         {
@@ -122,7 +122,8 @@ namespace WCF_Router
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
-                return null;
+                if (requestChannel != null) requestChannel.Abort();
+                throw new FaultException(ex.Message);
             }
         }
     }
